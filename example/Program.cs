@@ -1,0 +1,58 @@
+using System;
+using Ixtedex.SalaryPrj.HR.DomainModel;
+using Ixtedex.SalaryPrj.HR.Helper;
+
+namespace Example
+{
+    /// <summary>
+    /// Calls the libraries the way their users do and prints what comes back.
+    /// </summary>
+    internal class Program
+    {
+        private static void Main()
+        {
+            RunHR();
+        }
+
+        private static void RunHR()
+        {
+            string stamp = DateTime.Now.ToString("HHmmss");
+            HRHelper.CreateDept("D1-" + stamp, "Sales");
+            HRHelper.CreateDept("D2-" + stamp, "Research");
+            Dept sales = FindDept("D1-" + stamp);
+            Dept research = FindDept("D2-" + stamp);
+
+            HRHelper.UpdateDept(research.ID, research.Code, "Research and Development");
+
+            HRHelper.CreateEmployee("E1-" + stamp, "Alice", sales.ID);
+            HRHelper.CreateEmployee("E2-" + stamp, "Bob", sales.ID);
+            HRHelper.CreateEmployee("E3-" + stamp, "Carol", research.ID);
+            Employee bob = FindEmployee("E2-" + stamp);
+            Employee carol = FindEmployee("E3-" + stamp);
+
+            HRHelper.UpdateEmployee(bob.ID, bob.Code, bob.Name, research.ID);
+            HRHelper.DeleteEmployee(carol.ID);
+
+            Console.WriteLine("Departments:");
+            foreach (Dept dept in HRHelper.GetAllDepts())
+                Console.WriteLine("  {0} {1} {2}", dept.ID, dept.Code, dept.Name);
+            Console.WriteLine("Employees:");
+            foreach (Employee e in HRHelper.GetAllEmployees())
+                Console.WriteLine("  {0} {1} {2} DeptID={3} DeptName={4}", e.ID, e.Code, e.Name, e.DeptID, e.DeptName);
+        }
+
+        private static Dept FindDept(string code)
+        {
+            foreach (Dept dept in HRHelper.GetAllDepts())
+                if (dept.Code == code) return dept;
+            return null;
+        }
+
+        private static Employee FindEmployee(string code)
+        {
+            foreach (Employee e in HRHelper.GetAllEmployees())
+                if (e.Code == code) return e;
+            return null;
+        }
+    }
+}
