@@ -1,4 +1,5 @@
 using System;
+using System.Web.Security;
 using Ixtedex.SalaryPrj.HR.DomainModel;
 using Ixtedex.SalaryPrj.HR.Helper;
 
@@ -12,6 +13,7 @@ namespace Example
         private static void Main()
         {
             RunHR();
+            RunMembership();
         }
 
         private static void RunHR()
@@ -39,6 +41,29 @@ namespace Example
             Console.WriteLine("Employees:");
             foreach (Employee e in HRHelper.GetAllEmployees())
                 Console.WriteLine("  {0} {1} {2} DeptID={3} DeptName={4}", e.ID, e.Code, e.Name, e.DeptID, e.DeptName);
+        }
+
+        private static void RunMembership()
+        {
+            string stamp = DateTime.Now.ToString("HHmmss");
+            MembershipCreateStatus status;
+            foreach (string name in new[] { "ann" + stamp, "ben" + stamp })
+            {
+                MembershipUser user = Membership.CreateUser(name, "Secret!123", name + "@example.com", "Pet?", "Rex", true, out status);
+                Console.WriteLine("CreateUser {0}: {1}, ProviderUserKey={2}", name, status, user == null ? null : user.ProviderUserKey);
+            }
+
+            string ann = "ann" + stamp;
+            Console.WriteLine("ValidateUser {0} right password: {1}", ann, Membership.ValidateUser(ann, "Secret!123"));
+            Console.WriteLine("ValidateUser {0} wrong password: {1}", ann, Membership.ValidateUser(ann, "Wrong!123"));
+            Console.WriteLine("ChangePassword {0}: {1}", ann, Membership.GetUser(ann).ChangePassword("Secret!123", "Newer!456"));
+            Console.WriteLine("ValidateUser {0} new password: {1}", ann, Membership.ValidateUser(ann, "Newer!456"));
+
+            int total;
+            MembershipUserCollection users = Membership.FindUsersByName(stamp, 0, 10, out total);
+            Console.WriteLine("Users matching {0} ({1}):", stamp, total);
+            foreach (MembershipUser user in users)
+                Console.WriteLine("  {0} {1} {2}", user.ProviderUserKey, user.UserName, user.Email);
         }
 
         private static Dept FindDept(string code)

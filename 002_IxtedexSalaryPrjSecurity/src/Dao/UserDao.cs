@@ -78,8 +78,7 @@ namespace Ixtedex.SalaryPrj.Security.Dao
         }
 
         /// <summary>
-        /// Offset paging: pageIndex is passed through as the first row number, so with pageSize 10
-        /// the value 20 skips 20 rows, not 20 pages.
+        /// Paged: pageIndex counts pages, so with pageSize 10 the value 2 skips 20 rows.
         /// </summary>
         public IList GetUsers(Application application, int pageIndex, int pageSize, out long totalRecords)
         {
@@ -87,11 +86,11 @@ namespace Ixtedex.SalaryPrj.Security.Dao
 
             object[] values1 = new object[1]{application};
             IList users = (IList)HibernateTemplate.Execute(
-                 new GetObjectsCallback(HibernateTemplate, queryString, values1, null, pageIndex, pageSize),
+                 new GetObjectsCallback(HibernateTemplate, queryString, values1, null, pageIndex * pageSize, pageSize),
                  true);
 
-            // The total ignores paging so callers can work out the page count; here the count is
-            // cast to long, while the Find methods below cast it to int.
+            // The total ignores paging so callers can work out the page count; count() comes back
+            // as a long.
             queryString = "select count(user.ID) from User user where user.Application = ?";
             object[] values2 = new object[1]{application};
             totalRecords = (long)DataAccessUtils.RequiredUniqueResultSet(HibernateTemplate.Find(queryString, values2));
@@ -130,14 +129,13 @@ namespace Ixtedex.SalaryPrj.Security.Dao
 
             object[] values1 = new object[2]{application, "%" + usernameToMatch + "%"};
             IList users = (IList)HibernateTemplate.Execute(
-                 new GetObjectsCallback(HibernateTemplate, queryString, values1, null, pageIndex, pageSize),
+                 new GetObjectsCallback(HibernateTemplate, queryString, values1, null, pageIndex * pageSize, pageSize),
                  true);
 
             queryString = "select count(user.ID) from User user where user.Application = ? and user.Username like ?";
             object[] values2 = new object[2]{application, "%" + usernameToMatch + "%"};
-            // The count query is cast straight to int, so it relies on the provider returning that
-            // type for count().
-            totalRecords = (int)DataAccessUtils.RequiredUniqueResultSet(HibernateTemplate.Find(queryString, values2));
+            // count() comes back as a long, so it is converted rather than cast to int.
+            totalRecords = Convert.ToInt32(DataAccessUtils.RequiredUniqueResultSet(HibernateTemplate.Find(queryString, values2)));
 
             return users;
         }
@@ -163,12 +161,12 @@ namespace Ixtedex.SalaryPrj.Security.Dao
 
             object[] values1 = new object[2]{application, "%" + emailToMatch + "%"};
             IList users = (IList)HibernateTemplate.Execute(
-                 new GetObjectsCallback(HibernateTemplate, queryString, values1, null, pageIndex, pageSize),
+                 new GetObjectsCallback(HibernateTemplate, queryString, values1, null, pageIndex * pageSize, pageSize),
                  true);
 
             queryString = "select count(user.ID) from User user where user.Application = ? and user.Email like ?";
             object[] values2 = new object[2]{application, "%" + emailToMatch + "%"};
-            totalRecords = (int)DataAccessUtils.RequiredUniqueResultSet(HibernateTemplate.Find(queryString, values2));
+            totalRecords = Convert.ToInt32(DataAccessUtils.RequiredUniqueResultSet(HibernateTemplate.Find(queryString, values2)));
 
             return users;
         }
@@ -210,8 +208,8 @@ namespace Ixtedex.SalaryPrj.Security.Dao
         {
             String queryString = "select count(user.ID) from User user where user.Application = ? and user.LastActivityDate > ?";
 
-            return (int)DataAccessUtils.RequiredUniqueResultSet(
-                HibernateTemplate.Find(queryString, new object[] {application, activeDate}));
+            return Convert.ToInt32(DataAccessUtils.RequiredUniqueResultSet(
+                HibernateTemplate.Find(queryString, new object[] {application, activeDate})));
         }
 
         public int GetUsersCountInRole(

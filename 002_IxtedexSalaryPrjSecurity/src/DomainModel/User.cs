@@ -194,8 +194,9 @@ namespace Ixtedex.SalaryPrj.Security.DomainModel
             _id = -1;
             _username = string.Empty;
 
-            // Starting with an empty list keeps Roles non-null for new users.
-            _roles = new System.Collections.ArrayList();
+            // Starting with an empty list keeps Roles non-null for new users; NHibernate can wrap a
+            // generic list, not an ArrayList.
+            _roles = new System.Collections.Generic.List<object>();
         }
 
         /// <summary>

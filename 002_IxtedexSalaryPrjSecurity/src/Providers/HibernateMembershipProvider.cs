@@ -680,7 +680,7 @@ namespace Ixtedex.SalaryPrj.Security.Providers
                     throw new ProviderException("Membership custom password validation failure.");
                 }
 
-                status = ServiceLocator.UserService.ResetPassword(_applicationName, username, newPassword, _maxInvalidPasswordAttempts, _passwordAttemptWindow,
+                status = ServiceLocator.UserService.ResetPassword(_applicationName, username, EncodePassword(newPassword, passwordFormat, passwordSalt), _maxInvalidPasswordAttempts, _passwordAttemptWindow,
                     passwordSalt, passwordFormat, encodedPasswordAnswer, DateTime.UtcNow);
 
                 if (status != 0)

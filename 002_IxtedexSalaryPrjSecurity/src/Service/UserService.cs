@@ -145,7 +145,7 @@ namespace Ixtedex.SalaryPrj.Security.Service
             {
                 if (!user.IsLockedOut)
                 {
-                    if ((passwordAnswer != null) && (!passwordAnswer.ToLower().Equals(user.PasswordAnswer)))
+                    if ((passwordAnswer != null) && (!passwordAnswer.Equals(user.PasswordAnswer)))
                     {
                         if (currentTimeUtc > user.FailedPasswordAnswerAttemptWindowStart.AddMinutes(passwordAttemptWindow))
                         {
@@ -337,6 +337,7 @@ namespace Ixtedex.SalaryPrj.Security.Service
 
             if (user != null)
             {
+                user.IsLockedOut = false;
                 user.LastLockoutDate = new DateTime(1754, 1, 1);
                 user.FailedPasswordAttemptCount = 0;
                 user.FailedPasswordAttemptWindowStart = new DateTime(1754, 1, 1);
@@ -490,7 +491,7 @@ namespace Ixtedex.SalaryPrj.Security.Service
                 {
                     if (requiresQuestionAndAnswer)
                     {//need perform checking of password answer
-                        if ((passwordAnswer == null) || (!passwordAnswer.ToLower().Equals(user.PasswordAnswer)))
+                        if ((passwordAnswer == null) || (!passwordAnswer.Equals(user.PasswordAnswer)))
                         {
                             if (currentTimeUtc > user.FailedPasswordAnswerAttemptWindowStart.AddMinutes(passwordAttemptWindow))
                             {
