@@ -100,8 +100,11 @@ namespace Ixtedex.SalaryPrj.Security.Dao
 
         public IList GetUsersInRole(Application application, Role role)
         {
-            ArrayList users = new ArrayList();
-            return users;
+            String queryString = "select user from User user join user.Roles role where user.Application = ? and role = ?";
+
+            return HibernateTemplate.Find(
+                queryString,
+                new object[] {application, role});
         }
 
         /// <summary>
@@ -171,10 +174,16 @@ namespace Ixtedex.SalaryPrj.Security.Dao
             return users;
         }
 
+        /// <summary>
+        /// Substring match on the username, as in FindUsersByName, among the role's members.
+        /// </summary>
         public IList FindUsersInRole(Application application, Role role, string usernameToMatch)
         {
-            ArrayList users = new ArrayList();
-            return users;
+            String queryString = "select user from User user join user.Roles role where user.Application = ? and role = ? and user.Username like ?";
+
+            return HibernateTemplate.Find(
+                queryString,
+                new object[] {application, role, "%" + usernameToMatch + "%"});
         }
 
         public User GetUser(int userID)
@@ -216,7 +225,10 @@ namespace Ixtedex.SalaryPrj.Security.Dao
             Application application,
             Role role)
         {
-            return 0;
+            String queryString = "select count(user.ID) from User user join user.Roles role where user.Application = ? and role = ?";
+
+            return Convert.ToInt32(DataAccessUtils.RequiredUniqueResultSet(
+                HibernateTemplate.Find(queryString, new object[] {application, role})));
         }
 
         /// <summary>
