@@ -6,7 +6,7 @@ cd "$(dirname "$0")"
 
 if ! command -v mono >/dev/null || [ ! -e /usr/lib/mono/4.5/System.Web.ApplicationServices.dll ]; then
     apt-get update
-    apt-get install -y mono-devel libmono-system-web4.0-cil libmono-system-web-applicationservices4.0-cil
+    DEBIAN_FRONTEND=noninteractive apt-get install -y mono-devel libmono-system-web4.0-cil libmono-system-web-applicationservices4.0-cil
 fi
 
 pg_ctlcluster 15 main start 2>/dev/null || pg_ctlcluster 15 main status >/dev/null
