@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration.Provider;
 using System.Web.Security;
+using Ixtedex.SalaryPrj.Security.DomainModel;
 using Ixtedex.SalaryPrj.Security.Providers;
 using Ixtedex.SalaryPrj.Security.Service;
 using Xunit;
@@ -108,6 +110,22 @@ namespace Tests
         }
 
         [Fact]
+        public void UserRoleAndApplicationLoadedTwiceHashAlike()
+        {
+            string name = NewUser(), role = NewRole();
+            Roles.CreateRole(role);
+            Roles.AddUserToRole(name, role);
+
+            User first = ServiceLocator.UserService.GetUserByName("SalaryPrj", name);
+            User second = ServiceLocator.UserService.GetUserByName("SalaryPrj", name);
+            Assert.NotSame(first, second);
+            HashSet<object> loaded = new HashSet<object> { first, first.Roles[0], first.Application };
+            Assert.Contains(second, loaded);
+            Assert.Contains(second.Roles[0], loaded);
+            Assert.Contains(second.Application, loaded);
+        }
+
+        [Fact]
         public void GetUsersInRoleAndFindUsersInRole()
         {
             string role = NewRole(), other = NewRole();
@@ -157,7 +175,8 @@ namespace Tests
             string user = NewUser();
             Roles.AddUsersToRoles(new[] { user }, new[] { populated, kept });
 
-            Assert.False(Roles.DeleteRole(populated, true));
+            ProviderException ex = Assert.Throws<ProviderException>(() => Roles.DeleteRole(populated, true));
+            Assert.Equal("Role is not empty.", ex.Message);
             Assert.True(Roles.RoleExists(populated));
             Assert.True(Roles.IsUserInRole(user, populated));
 

@@ -65,7 +65,7 @@ namespace Ixtedex.SalaryPrj.Security.DomainModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return _id.GetHashCode();
         }
 
     }

@@ -70,7 +70,7 @@ namespace Ixtedex.SalaryPrj.Security.DomainModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return _id.GetHashCode();
         }
     }
 }

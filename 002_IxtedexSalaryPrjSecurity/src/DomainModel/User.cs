@@ -215,8 +215,8 @@ namespace Ixtedex.SalaryPrj.Security.DomainModel
         {
             User user = obj as User;
 
-            // Equality is by ID alone, so any two unsaved users (ID -1) compare equal.
-            if (user == null || user.ID != _id)
+            // Equality is by ID; an unsaved user (ID -1) equals only itself.
+            if (user == null || user.ID != _id || (_id == -1 && user != this))
             {
                 return false;
             }
@@ -225,11 +225,11 @@ namespace Ixtedex.SalaryPrj.Security.DomainModel
         }
 
         /// <summary>
-        /// Uses the base hash, which stays per-instance, unlike the ID-based Equals.
+        /// Hashes the ID, as Equals compares it.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return _id.GetHashCode();
         }
 
     }

@@ -185,8 +185,13 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             // not deleted when it is true.
             int status = ServiceLocator.RoleService.DeleteRole(_applicationName, roleName, throwOnPopulatedRole);
 
-            // Any non-zero status returns false and never throws, so callers cannot tell a missing
-            // role from a populated one.
+            // A populated role (status 4, only when throwOnPopulatedRole is true) throws; any other
+            // non-zero status returns false.
+            if (status == 4)
+            {
+                throw new ProviderException(GetExceptionText(status));
+            }
+
             if (status != 0)
             {
                 return false;
