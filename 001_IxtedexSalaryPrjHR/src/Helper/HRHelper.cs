@@ -35,9 +35,12 @@ namespace Ixtedex.SalaryPrj.HR.Helper
         {
             try
             {
-                // Loaded outside the update's transaction; GetDept returns null for an unknown ID,
-                // so the next line throws NullReferenceException.
+                // Loaded outside the update's transaction; GetDept returns null for an unknown ID.
                 Dept dept = ServiceLocator.DeptService.GetDept(id) ;
+                if (dept == null)
+                {
+                    throw new ArgumentException("No department with ID " + id + ".", "id");
+                }
                 dept.Code = code;
                 dept.Name = name;
 
@@ -108,6 +111,10 @@ namespace Ixtedex.SalaryPrj.HR.Helper
                 // Fetch and update are separate service calls, each with its own transaction
                 // scope.
                 Employee e = ServiceLocator.EmployeeService.GetEmployee(id);
+                if (e == null)
+                {
+                    throw new ArgumentException("No employee with ID " + id + ".", "id");
+                }
                 e.Code = code;
                 e.Name = name;
                 // Reassigning by ID; a missing department silently clears the link.
