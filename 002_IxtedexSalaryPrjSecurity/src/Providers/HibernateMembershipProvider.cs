@@ -167,10 +167,10 @@ namespace Ixtedex.SalaryPrj.Security.Providers
 
 
             //确定密码格式
-            string password = config["passwordFormat"];
-            if (password == null) password = "Hashed";
+            string passwordFormat = config["passwordFormat"];
+            if (passwordFormat == null) passwordFormat = "Hashed";
 
-            switch (password)
+            switch (passwordFormat)
             {
                 case "Clear":
                     _passwordFormat = MembershipPasswordFormat.Clear;
@@ -469,18 +469,18 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             if (pageSize < 1)
                 throw new ArgumentException("PageSize bad.");
 
-            var num = (pageIndex * (long)pageSize);
-            var num2 = (num + pageSize) - 1L;
-            if (num2 > 0x7fffffffL)
+            var startIndex = (pageIndex * (long)pageSize);
+            var endIndex = (startIndex + pageSize) - 1L;
+            if (endIndex > int.MaxValue)
                 throw new ArgumentException("PageIndex,pageSize bad.");
 
             var users = ServiceLocator.UserService.FindUsersByEmail(_applicationName, emailToMatch, pageIndex, pageSize, out totalRecords);
 
             foreach (User item in users)
             {
-                var membership2 = new MembershipUser(Name, item.Username, item.ID, item.Email, item.PasswordQuestion, item.Comment, item.IsApproved, item.IsLockedOut, item.CreateDate.ToLocalTime(),
+                var membershipUser = new MembershipUser(Name, item.Username, item.ID, item.Email, item.PasswordQuestion, item.Comment, item.IsApproved, item.IsLockedOut, item.CreateDate.ToLocalTime(),
                     item.LastLoginDate.ToLocalTime(), item.LastActivityDate.ToLocalTime(), item.LastPasswordChangedDate.ToLocalTime(), item.LastLockoutDate.ToLocalTime());
-                memberships.Add(membership2);
+                memberships.Add(membershipUser);
             }
 
 
@@ -499,9 +499,9 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             if (pageSize < 1)
                 throw new ArgumentException("PageSize bad.");
 
-            var num = (pageIndex * (long)pageSize);
-            var num2 = (num + pageSize) - 1L;
-            if (num2 > 0x7fffffffL)
+            var startIndex = (pageIndex * (long)pageSize);
+            var endIndex = (startIndex + pageSize) - 1L;
+            if (endIndex > int.MaxValue)
                 throw new ArgumentException("PageIndex,pageSize bad.");
 
 
@@ -509,9 +509,9 @@ namespace Ixtedex.SalaryPrj.Security.Providers
 
             foreach (User item in users)
             {
-                var membership2 = new MembershipUser(Name, item.Username, item.ID, item.Email, item.PasswordQuestion, item.Comment, item.IsApproved, item.IsLockedOut, item.CreateDate.ToLocalTime(),
+                var membershipUser = new MembershipUser(Name, item.Username, item.ID, item.Email, item.PasswordQuestion, item.Comment, item.IsApproved, item.IsLockedOut, item.CreateDate.ToLocalTime(),
                     item.LastLoginDate.ToLocalTime(), item.LastActivityDate.ToLocalTime(), item.LastPasswordChangedDate.ToLocalTime(), item.LastLockoutDate.ToLocalTime());
-                memberships.Add(membership2);
+                memberships.Add(membershipUser);
             }
 
             return memberships;
@@ -527,9 +527,9 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             if (pageSize < 1)
                 throw new ArgumentException("PageSize bad.");
 
-            var num = (pageIndex * (long)pageSize);
-            var num2 = (num + pageSize) - 1L;
-            if (num2 > 0x7fffffffL)
+            var startIndex = (pageIndex * (long)pageSize);
+            var endIndex = (startIndex + pageSize) - 1L;
+            if (endIndex > int.MaxValue)
                 throw new ArgumentException("PageIndex,pageSize bad.");
 
             long totalCount;
@@ -540,8 +540,8 @@ namespace Ixtedex.SalaryPrj.Security.Providers
 
             foreach (User item in users)
             {
-                var membership2 = new MembershipUser(Name, item.Username, item.ID, item.Email, item.PasswordQuestion, item.Comment, item.IsApproved, item.IsLockedOut, item.CreateDate.ToLocalTime(), item.LastLoginDate.ToLocalTime(), item.LastActivityDate.ToLocalTime(), item.LastPasswordChangedDate.ToLocalTime(), item.LastLockoutDate.ToLocalTime());
-                memberships.Add(membership2);
+                var membershipUser = new MembershipUser(Name, item.Username, item.ID, item.Email, item.PasswordQuestion, item.Comment, item.IsApproved, item.IsLockedOut, item.CreateDate.ToLocalTime(), item.LastLoginDate.ToLocalTime(), item.LastActivityDate.ToLocalTime(), item.LastPasswordChangedDate.ToLocalTime(), item.LastLockoutDate.ToLocalTime());
+                memberships.Add(membershipUser);
             }
 
             return memberships;
@@ -590,8 +590,7 @@ namespace Ixtedex.SalaryPrj.Security.Providers
 
             if (user != null)
             {
-                var membership = new MembershipUser(Name, user.Username, user.ID, user.Email, user.PasswordQuestion, user.Comment, user.IsApproved, user.IsLockedOut, user.CreateDate.ToLocalTime(), user.LastLoginDate.ToLocalTime(), user.LastActivityDate.ToLocalTime(), user.LastPasswordChangedDate.ToLocalTime(), user.LastLockoutDate.ToLocalTime());
-                return membership;
+                return new MembershipUser(Name, user.Username, user.ID, user.Email, user.PasswordQuestion, user.Comment, user.IsApproved, user.IsLockedOut, user.CreateDate.ToLocalTime(), user.LastLoginDate.ToLocalTime(), user.LastActivityDate.ToLocalTime(), user.LastPasswordChangedDate.ToLocalTime(), user.LastLockoutDate.ToLocalTime());
             }
 
             return null;
@@ -611,9 +610,8 @@ namespace Ixtedex.SalaryPrj.Security.Providers
 
             if (user != null)
             {
-                var membership = new MembershipUser(Name, user.Username, user.ID, user.Email, user.PasswordQuestion, user.Comment, user.IsApproved, user.IsLockedOut, user.CreateDate.ToLocalTime(),
+                return new MembershipUser(Name, user.Username, user.ID, user.Email, user.PasswordQuestion, user.Comment, user.IsApproved, user.IsLockedOut, user.CreateDate.ToLocalTime(),
                     user.LastLoginDate.ToLocalTime(), user.LastActivityDate.ToLocalTime(), user.LastPasswordChangedDate.ToLocalTime(), user.LastLockoutDate.ToLocalTime());
-                return membership;
             }
 
             return null;
@@ -641,11 +639,11 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             string password;
             MembershipPasswordFormat passwordFormat;
             string passwordSalt;
-            int num2;
-            int num3;
-            bool flag;
-            DateTime time;
-            DateTime time2;
+            int failedPasswordAttemptCount;
+            int failedPasswordAnswerAttemptCount;
+            bool isApproved;
+            DateTime lastLoginDate;
+            DateTime lastActivityDate;
             string encodedPasswordAnswer;
 
             if (!EnablePasswordReset)
@@ -654,7 +652,7 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             SecUtility.CheckParameter(ref username, true, true, true, 255, "username");
 
             GetPasswordWithFormat(_applicationName, username, false, out status, out password, out passwordFormat, out passwordSalt,
-                out num2, out num3, out flag, out time, out time2);
+                out failedPasswordAttemptCount, out failedPasswordAnswerAttemptCount, out isApproved, out lastLoginDate, out lastActivityDate);
 
             if (status == 0)
             {
@@ -706,9 +704,9 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             SecUtility.CheckParameter(ref username, true, true, true, 255, "username");
 
 
-            var num = ServiceLocator.UserService.UnlockUser(_applicationName, username);
+            var status = ServiceLocator.UserService.UnlockUser(_applicationName, username);
 
-            if (num == 0) return true;
+            if (status == 0) return true;
 
             return false;
         }
@@ -719,21 +717,21 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             if (user == null)
                 throw new ArgumentNullException("user.");
 
-            var str = user.Email;
-            SecUtility.CheckParameter(ref str, _requiresUniqueEmail, _requiresUniqueEmail, false, 255, "email");
+            var email = user.Email;
+            SecUtility.CheckParameter(ref email, _requiresUniqueEmail, _requiresUniqueEmail, false, 255, "email");
 
-            user.Email = str;
+            user.Email = email;
 
-            var num = ServiceLocator.UserService.UpdateUser(_applicationName, user.UserName, user.Email, user.Comment, user.IsApproved, user.LastLoginDate.ToUniversalTime(), user.LastActivityDate.ToUniversalTime(), _requiresUniqueEmail);
+            var status = ServiceLocator.UserService.UpdateUser(_applicationName, user.UserName, user.Email, user.Comment, user.IsApproved, user.LastLoginDate.ToUniversalTime(), user.LastActivityDate.ToUniversalTime(), _requiresUniqueEmail);
 
-            if (num != 0) throw new ProviderException(GetExceptionText(num));
+            if (status != 0) throw new ProviderException(GetExceptionText(status));
         }
 
 
         public override bool ValidateUser(string username, string password)
         {
-            if (SecUtility.ValidateParameter(ref username, true, true, true, 0xff)
-                && SecUtility.ValidateParameter(ref password, true, true, false, 0x80)
+            if (SecUtility.ValidateParameter(ref username, true, true, true, 255)
+                && SecUtility.ValidateParameter(ref password, true, true, false, 128)
                 && CheckPassword(username, password, true, true)) return true;
 
             return false;
@@ -777,18 +775,18 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             string password;
             MembershipPasswordFormat passwordFormat;
             string passwordSalt;
-            int num2;
-            int num3;
-            bool flag;
-            DateTime time;
-            DateTime time2;
+            int failedPasswordAttemptCount;
+            int failedPasswordAnswerAttemptCount;
+            bool isApproved;
+            DateTime lastLoginDate;
+            DateTime lastActivityDate;
 
             if (passwordAnswer != null) passwordAnswer = passwordAnswer.Trim();
 
             if (!string.IsNullOrEmpty(passwordAnswer))
             {
                 GetPasswordWithFormat(_applicationName, username, false, out status, out password, out passwordFormat, out passwordSalt,
-                    out num2, out num3, out flag, out time, out time2);
+                    out failedPasswordAttemptCount, out failedPasswordAnswerAttemptCount, out isApproved, out lastLoginDate, out lastActivityDate);
                 if (status != 0) throw new ProviderException(GetExceptionText(status));
 
                 return EncodePassword(passwordAnswer.ToLower(CultureInfo.InvariantCulture), passwordFormat, passwordSalt);
@@ -810,14 +808,14 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             if (passwordFormat == MembershipPasswordFormat.Clear) return pass;
 
             var bytes = Encoding.Unicode.GetBytes(pass);
-            var inArray = Convert.FromBase64String(salt);
+            var saltBytes = Convert.FromBase64String(salt);
 
-            var buffer4 = new byte[inArray.Length + bytes.Length];
+            var saltedPassword = new byte[saltBytes.Length + bytes.Length];
 
             byte[] buffer;
 
-            Buffer.BlockCopy(inArray, 0, buffer4, 0, inArray.Length);
-            Buffer.BlockCopy(bytes, 0, buffer4, inArray.Length, bytes.Length);
+            Buffer.BlockCopy(saltBytes, 0, saltedPassword, 0, saltBytes.Length);
+            Buffer.BlockCopy(bytes, 0, saltedPassword, saltBytes.Length, bytes.Length);
 
             if (passwordFormat == MembershipPasswordFormat.Hashed)
             {
@@ -826,11 +824,11 @@ namespace Ixtedex.SalaryPrj.Security.Providers
                 if (algorithm == null)
                     throw new ProviderException("Could not create a hash algorithm");
 
-                buffer = algorithm.ComputeHash(buffer4);
+                buffer = algorithm.ComputeHash(saltedPassword);
             }
             else
             {
-                buffer = EncryptPassword(buffer4);
+                buffer = EncryptPassword(saltedPassword);
             }
 
             return Convert.ToBase64String(buffer);
@@ -871,11 +869,11 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             int failedPasswordAttemptCount;
             int failedPasswordAnswerAttemptCount;
             bool isApproved;
-            DateTime time;
-            DateTime time2;
+            DateTime lastLoginDate;
+            DateTime lastActivityDate;
 
             GetPasswordWithFormat(_applicationName, username, updateLastLoginActivityDate, out status, out pass, out passwordFormat, out salt,
-                out failedPasswordAttemptCount, out failedPasswordAnswerAttemptCount, out isApproved, out time, out time2);
+                out failedPasswordAttemptCount, out failedPasswordAnswerAttemptCount, out isApproved, out lastLoginDate, out lastActivityDate);
 
             if (status != 0) return false;
 
@@ -906,50 +904,50 @@ namespace Ixtedex.SalaryPrj.Security.Providers
 
         private string GetExceptionText(int status)
         {
-            string str;
+            string text;
             switch (status)
             {
                 case 0:
                     return string.Empty;
 
                 case 1:
-                    str = "Membership user not found.";
+                    text = "Membership user not found.";
                     break;
 
                 case 2:
-                    str = "Membership wrong password.";
+                    text = "Membership wrong password.";
                     break;
 
                 case 3:
-                    str = "Membership wrong answer.";
+                    text = "Membership wrong answer.";
                     break;
 
                 case 4:
-                    str = "Membership invalid password.";
+                    text = "Membership invalid password.";
                     break;
 
                 case 5:
-                    str = "Membership invalid question.";
+                    text = "Membership invalid question.";
                     break;
 
                 case 6:
-                    str = "Membership invalid answer.";
+                    text = "Membership invalid answer.";
                     break;
 
                 case 7:
-                    str = "Membership invalid email.";
+                    text = "Membership invalid email.";
                     break;
 
                 case 99:
-                    str = "Membership account lock out.";
+                    text = "Membership account lock out.";
                     break;
 
                 default:
-                    str = "Provider error.";
+                    text = "Provider error.";
                     break;
             }
 
-            return str;
+            return text;
         }
 
 
