@@ -237,7 +237,7 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             // username is checked with the second flag false, unlike roleName, so the rules for it
             // are looser than for role names.
             SecUtility.CheckParameter(ref username, true, false, true, 255, "username");
-            return ServiceLocator.RoleService.GetRolesForUser(_applicationName, username); ;
+            return ServiceLocator.RoleService.GetRolesForUser(_applicationName, username);
         }
 
         /// <summary>

@@ -11,9 +11,7 @@ namespace Ixtedex.SalaryPrj.Security.Service
         {
             get
             {
-                IApplicationService service =
-                    _ctx["applicationService"] as IApplicationService;
-                return service;
+                return _ctx["applicationService"] as IApplicationService;
             }
         }
 
@@ -21,9 +19,7 @@ namespace Ixtedex.SalaryPrj.Security.Service
         {
             get
             {
-                IRoleService service =
-                    _ctx["roleService"] as IRoleService;
-                return service;
+                return _ctx["roleService"] as IRoleService;
             }
         }
 
@@ -31,9 +27,7 @@ namespace Ixtedex.SalaryPrj.Security.Service
         {
             get
             {
-                IUserService service =
-                    _ctx["userService"] as IUserService;
-                return service;
+                return _ctx["userService"] as IUserService;
             }
         }
     }
