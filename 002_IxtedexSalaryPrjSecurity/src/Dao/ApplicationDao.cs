@@ -53,9 +53,9 @@ namespace Ixtedex.SalaryPrj.Security.Dao
         {
             String queryString = " from Application application where application.Name = ?";
 
-            IList users = HibernateTemplate.Find(queryString, applicationName);
-            if (users.Count > 0)
-                return (Application)DataAccessUtils.RequiredUniqueResultSet(users);
+            IList applications = HibernateTemplate.Find(queryString, applicationName);
+            if (applications.Count > 0)
+                return (Application)DataAccessUtils.RequiredUniqueResultSet(applications);
 
             return null;
         }

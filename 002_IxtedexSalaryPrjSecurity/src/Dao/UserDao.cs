@@ -237,7 +237,7 @@ namespace Ixtedex.SalaryPrj.Security.Dao
         /// </summary>
         internal class GetObjectsCallback : IHibernateCallback
         {
-            private HibernateTemplate _outer;
+            private HibernateTemplate _template;
             private string _queryString;
             private object[] _values;
             private IType[] _types;
@@ -252,7 +252,7 @@ namespace Ixtedex.SalaryPrj.Security.Dao
                 int startIndex,
                 int maxRows)
             {
-                this._outer = template;
+                this._template = template;
                 this._queryString = queryString;
                 this._values = values;
                 this._types = types;
@@ -264,7 +264,7 @@ namespace Ixtedex.SalaryPrj.Security.Dao
             {
                 IQuery queryObject = session.CreateQuery(this._queryString);
                 // Lets the template apply its own query settings before parameters are bound.
-                _outer.PrepareQuery(queryObject);
+                _template.PrepareQuery(queryObject);
 
                 if (this._values != null)
                 {
