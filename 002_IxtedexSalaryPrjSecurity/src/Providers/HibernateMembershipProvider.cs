@@ -958,11 +958,11 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             userID = -1;
 
             var user = ServiceLocator.UserService.GetUserByName(applicationName, username);
-            if (user != null) return 6;
+            if (user != null) return (int)MembershipCreateStatus.DuplicateUserName;
 
 
             if (uniqueEmail && ServiceLocator.UserService.GetUsersByEmail(applicationName, email).Count > 0)
-                return 7;
+                return (int)MembershipCreateStatus.DuplicateEmail;
 
 
             user = new User();
@@ -995,10 +995,10 @@ namespace Ixtedex.SalaryPrj.Security.Providers
             if (user.ID > 0)
             {
                 userID = user.ID;
-                return 0;
+                return (int)MembershipCreateStatus.Success;
             }
 
-            return 11;
+            return (int)MembershipCreateStatus.ProviderError;
         }
 
 
